@@ -64,12 +64,20 @@ namespace Tests
         }
 
         [Fact]
-        public void CheckNewInstallation_refused_keeps_marker()
+        public void CheckNewInstallation_refused_or_not_written_keeps_marker()
         {
             File.WriteAllText(Marker, "1.5");
             Assert.False(Updates_Util.CheckNewInstallation("Other"));
             Assert.True(File.Exists(Marker));
             Assert.Equal("1.5", Version_Of("SoftwareVG", "Other"));
+
+            // A write that fails is neither confirmed to the server nor forgotten.
+            SqLite_Manager.Open_Connection();
+            SqLite_Manager.sql_cmd = new SQLiteCommand("drop table SoftwareVG", SqLite_Manager.sql_con);
+            Assert.True(SqLite_Manager.Execute_No_Query());
+            SqLite_Manager.Close_Connection();
+            Assert.False(Updates_Util.CheckNewInstallation("Menu"));
+            Assert.True(File.Exists(Marker));
         }
 
         [Fact]
@@ -80,11 +88,13 @@ namespace Tests
         }
 
         [Fact]
-        public void Execute_Query_answers_null_for_failed_query()
+        public void Failed_commands_are_reported()
         {
             SqLite_Manager.Open_Connection();
             SqLite_Manager.sql_cmd = new SQLiteCommand("select * from missing_table", SqLite_Manager.sql_con);
             Assert.Null(SqLite_Manager.Execute_Query());
+            SqLite_Manager.sql_cmd = new SQLiteCommand("insert into SoftwareVG (nome, version) values ('Menu', '2.0')", SqLite_Manager.sql_con);
+            Assert.False(SqLite_Manager.Execute_No_Query());
             SqLite_Manager.Close_Connection();
         }
     }

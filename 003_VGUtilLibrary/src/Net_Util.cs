@@ -30,7 +30,7 @@ namespace VG_Util_Library
             // Use Ping
             try
             {
-                Ping myPing = new Ping();
+                using Ping myPing = new Ping();
                 String host = "google.com";
                 byte[] buffer = new byte[32];
                 int timeout = 1000;

@@ -11,9 +11,9 @@ namespace VG_Util_Library
 
         public static void Open_Connection()
         {
-            // Opens only when no connection is held, so repeated calls share one connection until
-            // Close_Connection sets it back to null.
-            if (sql_con == null)
+            // Opens only when no open connection is held, so repeated calls share one connection until
+            // Close_Connection sets it back to null, and a failed open is tried again.
+            if (sql_con == null || sql_con.State != System.Data.ConnectionState.Open)
             {
                 sql_con = new SQLiteConnection(@"Data Source=C:\VG_Play\Game\db\data.s3db;Version=3;New=False;Compress=True;Pooling=False;");
                 sql_con.Open();
@@ -39,16 +39,18 @@ namespace VG_Util_Library
         }
 
         /// <summary>Esegui Query non di lettura dei dati.</summary>
-        public static void Execute_No_Query()
+        public static bool Execute_No_Query()
         {
-            // Runs whatever command sql_cmd holds at that moment; errors are swallowed, so the
-            // caller cannot tell a failed write from a successful one.
+            // Runs whatever command sql_cmd holds at that moment; returns false when it fails, so
+            // the caller can tell a failed write from a successful one.
             try
             {
                 sql_cmd.ExecuteNonQuery();
+                return true;
             }
             catch (Exception)
             {
+                return false;
             }
         }
 

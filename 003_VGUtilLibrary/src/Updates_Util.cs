@@ -42,12 +42,14 @@ namespace VG_Util_Library
 
                 try
                 {
-                    // A failed update is ignored, so the server confirmation below still runs even
-                    // if the local version was not written.
+                    // A failed update keeps the marker and confirms nothing, so it is retried on
+                    // the next call.
                     SqLite_Manager.sql_cmd.ExecuteNonQuery();
                 }
                 catch (Exception)
                 {
+                    SqLite_Manager.Close_Connection();
+                    return false;
                 }
 
                 SqLite_Manager.Close_Connection();
@@ -77,9 +79,9 @@ namespace VG_Util_Library
                 WebRequest check_Version_Request = WebRequest.Create(locUri);
                 check_Version_Request.Method = "GET";
 
-                WebResponse response = check_Version_Request.GetResponse();
-                Stream dataStream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(dataStream);
+                using WebResponse response = check_Version_Request.GetResponse();
+                using Stream dataStream = response.GetResponseStream();
+                using StreamReader reader = new StreamReader(dataStream);
 
                 string resultCheckWeb = reader.ReadToEnd().Trim();
 
