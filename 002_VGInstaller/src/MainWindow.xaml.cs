@@ -76,7 +76,7 @@ namespace VG_Installer
                 if (File.Exists(_runSBat))
                     Process.Start(_runSBat);
                 Directory.Delete("update", true);
-                this.Close();
+                this.Dispatcher.BeginInvoke(new Action(() => { Close(); }));
             }
         }
 
@@ -196,51 +196,59 @@ namespace VG_Installer
                     this.WindowState = WindowState.Normal;
                 }
                     
-                string uri = String.Format(server_ask_upd, UID);
-                WebRequest request = WebRequest.Create(uri);
-                request.Method = "GET";
-                WebResponse response = request.GetResponse();
-                Stream dataStream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(dataStream);
-                string responseFromServer = "";
-                while ( (responseFromServer = reader.ReadLine()) != null)
+                try
                 {
-                    if (responseFromServer == "NONE" || responseFromServer == "KO")
-                        return;
-                    try
+                    string uri = String.Format(server_ask_upd, UID);
+                    WebRequest request = WebRequest.Create(uri);
+                    request.Method = "GET";
+                    WebResponse response = request.GetResponse();
+                    Stream dataStream = response.GetResponseStream();
+                    StreamReader reader = new StreamReader(dataStream);
+                    string responseFromServer = "";
+                    while ( (responseFromServer = reader.ReadLine()) != null)
                     {
-                        string current = responseFromServer.Trim();
-                        var nomeVersione = current.Split('@');
-                        string appName = nomeVersione[0];
-                        string versionServer = nomeVersione[1];
-                        var versionServerSpl = versionServer.Split('.');
-                        Version versionServerDec = new Version(
-                                            (versionServerSpl.Length > 0 ? int.Parse(versionServerSpl[0]) : 0),
-                                            (versionServerSpl.Length > 1 ? int.Parse(versionServerSpl[1]) : 0),
-                                            (versionServerSpl.Length > 2 ? int.Parse(versionServerSpl[2]) : 0),
-                                            (versionServerSpl.Length > 3 ? int.Parse(versionServerSpl[3]) : 0)
-                        );
-                        if (dbAppVersion.ContainsKey(appName) && dbAppVersion[appName].CompareTo(versionServerDec) < 0)
+                        if (responseFromServer == "NONE" || responseFromServer == "KO")
+                            break;
+                        try
                         {
-                            // devo aggiornare   
-                            string fileToDownload = nomeVersione[2];
-                            _fileToDownload.Add(fileToDownload);
+                            string current = responseFromServer.Trim();
+                            var nomeVersione = current.Split('@');
+                            string appName = nomeVersione[0];
+                            string versionServer = nomeVersione[1];
+                            var versionServerSpl = versionServer.Split('.');
+                            Version versionServerDec = new Version(
+                                                (versionServerSpl.Length > 0 ? int.Parse(versionServerSpl[0]) : 0),
+                                                (versionServerSpl.Length > 1 ? int.Parse(versionServerSpl[1]) : 0),
+                                                (versionServerSpl.Length > 2 ? int.Parse(versionServerSpl[2]) : 0),
+                                                (versionServerSpl.Length > 3 ? int.Parse(versionServerSpl[3]) : 0)
+                            );
+                            if (dbAppVersion.ContainsKey(appName) && dbAppVersion[appName].CompareTo(versionServerDec) < 0)
+                            {
+                                // devo aggiornare   
+                                string fileToDownload = nomeVersione[2];
+                                _fileToDownload.Add(fileToDownload);
+                            }
+                            else
+                            {
+                                Updates_Util.Confirm_Application_Version_Web(appName, versionServer);
+                            }
                         }
-                        else
+                        catch (Exception err)
                         {
-                            Updates_Util.Confirm_Application_Version_Web(appName, versionServer);
+                            myLog.Error("Errore durante l'elaborazione delle informazioni della versione");
+                            myLog.Error(err.Message);
+                            myLog.Error(err.StackTrace);
                         }
                     }
-                    catch (Exception err)
-                    {
-                        myLog.Error("Errore durante l'elaborazione delle informazioni della versione");
-                        myLog.Error(err.Message);
-                        myLog.Error(err.StackTrace);
-                    }
+                    reader.Close();
+                    dataStream.Close();
+                    response.Close();
                 }
-                reader.Close();
-                dataStream.Close();
-                response.Close();
+                catch (WebException err)
+                {
+                    myLog.Error("Errore durante la richiesta degli aggiornamenti al server");
+                    myLog.Error(err.Message);
+                }
                 if( !_silentDownload && !_silentUpdate)
                     this.lboListaFile.ItemsSource = _fileToDownload;
             }
@@ -416,7 +424,15 @@ namespace VG_Installer
                 if (!Directory.Exists(update_folder_path))
                     Directory.CreateDirectory(update_folder_path);
                 string destPathFile = String.Format(@"{0}\{1}", update_folder_path, fileName);                
-                await Download_File_Http(httpFile, destPathFile);
+                if (!await Download_File_Http(httpFile, destPathFile))
+                {
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        MessageBox.Show(String.Format("The download of {0} failed. The installer will now be closed.", fileName), "Job failed", MessageBoxButton.OK, MessageBoxImage.Error);
+                        Close();
+                    }));
+                    return;
+                }
                 ExtractFile(destPathFile);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
@@ -458,7 +474,11 @@ namespace VG_Installer
                     sr.Close();
                     myLog.Debug(String.Format("contenuto script \r\n{0}", script_content));
                     SqLite_Manager.sql_cmd = new System.Data.SQLite.SQLiteCommand(script_content, SqLite_Manager.sql_con);
-                    SqLite_Manager.Execute_No_Query();
+                    if (!SqLite_Manager.Execute_No_Query())
+                    {
+                        myLog.Error(String.Format("Errore esecuzione {0}", file));
+                        continue;
+                    }
                     myLog.Debug("Script terminato");
                     // cancello il file
                     File.Delete(file);
@@ -472,7 +492,7 @@ namespace VG_Installer
             }
         }
 
-        private async Task Download_File_Http(string httpFile, string destPathFile)
+        private async Task<bool> Download_File_Http(string httpFile, string destPathFile)
         {
             try
             {
@@ -483,7 +503,7 @@ namespace VG_Installer
                     this.Dispatcher.Invoke(new Action(() => { this.downloadBar.Value = 0.0; this.downloadBar.Maximum = 100.0; }));
                     client.DownloadProgressChanged += Client_DownloadProgressChanged;
                     await client.DownloadFileTaskAsync(new Uri(httpFile), destPathFile);
-
+                    return true;
                 }
             } catch (WebException)
             {
@@ -497,6 +517,7 @@ namespace VG_Installer
                     Close();
                 }));
             }
+            return false;
         }
 
         private void Client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
