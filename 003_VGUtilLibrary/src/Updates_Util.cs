@@ -35,8 +35,6 @@ namespace VG_Util_Library
                 else
                     SqLite_Manager.sql_cmd = new System.Data.SQLite.SQLiteCommand("update SoftwareVG set version=@ver where nome=@appl", SqLite_Manager.sql_con);
 
-                DateTime updateDate = DateTime.Now;
-                
                 SqLite_Manager.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@ver", ver));
                 SqLite_Manager.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@appl", applicationName));
 
