@@ -92,7 +92,7 @@ namespace VG_Installer
 
         private bool _silentUpdate = false;
         private bool _silentDownload = false;
-        private bool _weHaveConnecion = false;
+        private bool _weHaveConnection = false;
         
         private List<string> _fileToDownload = new List<string>();
 
@@ -123,8 +123,8 @@ namespace VG_Installer
                 }
             }
             UID = Licence_Check.GetUID.Get_Machine_UID();
-            _weHaveConnecion = Net_Util.WeHaveConnection();
-            if (_weHaveConnecion)
+            _weHaveConnection = Net_Util.WeHaveConnection();
+            if (_weHaveConnection)
             {
                 if (Updates_Util.CheckNewInstallation("Z00-VG_Installer"))
                 {
@@ -175,19 +175,19 @@ namespace VG_Installer
 
         private void FindAndKillProcess(string pname)
         {
-            Process[] processNames = Process.GetProcessesByName(pname);
-            if (processNames.Length >= 1)
+            Process[] processes = Process.GetProcessesByName(pname);
+            if (processes.Length >= 1)
             {
-                foreach (var processName in processNames)
+                foreach (var process in processes)
                 {
-                    processName.Kill();
+                    process.Kill();
                 }
             }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {   
-            if (_weHaveConnecion && !_silentUpdate)
+            if (_weHaveConnection && !_silentUpdate)
             {
                 var dbAppVersion = GetLocalAppVersion();
                 if (!_silentDownload)
@@ -262,7 +262,7 @@ namespace VG_Installer
             } 
             else if(_silentDownload)
             {
-                if (_weHaveConnecion)
+                if (_weHaveConnection)
                 {
                     this.btnInstall.IsEnabled = false;
                     _job_thread = new Thread(DoSilentDownload);
@@ -319,7 +319,7 @@ namespace VG_Installer
 
         private void Confirm_Application_Installed()
         {
-            if (_weHaveConnecion)
+            if (_weHaveConnection)
             {
                 var dbAppVersion = GetLocalAppVersion();
                 foreach (var appVer in dbAppVersion)
