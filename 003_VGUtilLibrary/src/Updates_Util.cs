@@ -38,19 +38,12 @@ namespace VG_Util_Library
                 SqLite_Manager.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@ver", ver));
                 SqLite_Manager.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@appl", applicationName));
 
-                try
-                {
-                    // A failed update keeps the marker and confirms nothing, so it is retried on
-                    // the next call.
-                    SqLite_Manager.sql_cmd.ExecuteNonQuery();
-                }
-                catch (Exception)
-                {
-                    SqLite_Manager.Close_Connection();
-                    return false;
-                }
-
+                // A failed update keeps the marker and confirms nothing, so it is retried on
+                // the next call.
+                bool written = SqLite_Manager.Execute_No_Query();
                 SqLite_Manager.Close_Connection();
+                if (!written)
+                    return false;
 
                 // invia risultato al server
                 // e se va ok cancella FILE newInstall
