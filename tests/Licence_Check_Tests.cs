@@ -63,7 +63,7 @@ namespace Tests
         public void Crypto_round_trip_and_foreign_text()
         {
             Crypto crypto = new Crypto();
-            foreach (string text in new[] { "A", "UID1@2030-01-01@1@1" })
+            foreach (string text in new[] { "A", "second text, 42" })
             {
                 string secret = crypto.EncryptString(text);
                 Assert.NotEqual(text, secret);
